@@ -9,8 +9,6 @@ namespace dravaria {
 
 	using System.Web;
 
-	using dravaria.BLK;
-	using dravaria.NET;
 
 	using dravaria.Enginer;
 

@@ -404,8 +404,8 @@ namespace dravaria.Enginer
                                     #region 如果搜索来源不重复，则添加搜索来源
                                     string down = temp["search"].ToString().Substring(0, temp["search"].ToString().IndexOf("("));
 
-                                    if (nt.Rows[ro]["search"].ToString().IndexOf(down) == -1)
-                                        nt.Rows[ro]["search"] = nt.Rows[ro]["search"].ToString() + "," + temp["search"].ToString();
+                                    if (sameTable.Rows[dr]["search"].ToString().IndexOf(down) == -1)
+                                        sameTable.Rows[dr]["search"] = sameTable.Rows[dr]["search"].ToString() + "," + temp["search"].ToString();
                                     #endregion
 
                                     //跳出

@@ -3,7 +3,6 @@ namespace dravaria.SearchUrls {
 
 	using dravaria;
 	using dravaria.Enginer;
-	using dravaria.BLK;
 
 	//设置最大的每页的显示结果数
 	enum ResultNums {
