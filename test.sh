@@ -1,10 +1,15 @@
 #!/usr/bin/env bash
-# Installs what is missing, builds the site and runs all the tests.
+# Installs what is missing, builds the site and runs all the tests, with the stand-ins started on
+# a fresh database and stopped afterwards.
 set -euo pipefail
 cd "$(dirname "$0")"
 SUDO=; [ "$(id -u)" = 0 ] || SUDO=sudo
-if ! command -v mono >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v python3 >/dev/null; then
 	$SUDO apt-get update
-	DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y mono-complete
+	DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y mono-complete python3
 fi
+work=$(mktemp -d)
+trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$work"' EXIT
+python3 stubs/sqlserver.py --db "$work/keywords.db" &
+for i in $(seq 100); do (echo >/dev/tcp/127.0.0.1/1433) 2>/dev/null && break; sleep 0.2; done
 dotnet test tests/dravaria.Tests
