@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Web;
+using dravaria.Enginer;
+using Xunit;
+
+namespace dravaria.Tests
+{
+	// needs both stand-ins: SQL Server on 127.0.0.1:1433, the engines on 127.0.0.1:8118
+	public class SearchTests
+	{
+		[Fact]
+		public void AKeywordIsFetchedFromTheThreeEnginesMergedAndSaved()
+		{
+			string keyword="电影",st=Guid.NewGuid().ToString().ToUpper();
+			string k=HttpUtility.UrlEncode(keyword,Encoding.GetEncoding("GB2312"));
+			WebRequest.DefaultWebProxy=new WebProxy("http://127.0.0.1:8118");
+			Public.resultFolter=Directory.CreateDirectory(Path.Combine(Path.GetTempPath(),st)).FullName+"/";
+			string[] urls={ "http://www.google.com/search?hl=zh-CN&num=70&lr=&newwindow=1&q="+k,
+				"http://www.baidu.com/s?lm=0&rn=70&si=&ie=gb2312&ct=0&cl=0&wd="+k,
+				"http://www.yahoo.com.cn/search?ei=GB2312&fr=fp-tab-web-ycn&p="+k+"&meta=vl%3Dlang_zh-CN%26vl%3Dlang_zh-TW" };
+
+			Result res=new Result().GetResult(urls,keyword,new[] { "127.0.0.1", "log", null, null },st,false);
+
+			string engines="";
+			int several=0;
+			foreach(System.Data.DataView view in new[] { res.dv, res.sv })
+				for(int i=0;i<view.Count;i++)
+				{
+					engines+=view[i]["search"];
+					if(view[i]["search"].ToString().IndexOf(",")>-1)
+						several++;
+				}
+			Assert.Contains("Google(",engines);
+			Assert.Contains("Baidu(",engines);
+			Assert.Contains("Yahoo(",engines);
+			// stubs/pages.tsv: each engine indexes 11 pages that hold the keyword
+			Assert.Equal(3,res.rn.Count);
+			for(int i=0;i<res.rn.Count;i++)
+				Assert.Equal(11m,res.rn[i]["tCount"]);
+			Assert.True(several>0);
+			Assert.Equal(several,res.reNum);
+			Assert.True(File.Exists(Public.resultFolter+st+".xml"));
+		}
+	}
+}
