@@ -86,10 +86,13 @@ namespace dravaria.Tests
 		[Fact]
 		public void TheSecondPageShowsTheHitsFromTheEleventhOn()
 		{
-			List<string> second=Hits(Get("/?k="+K+"&st="+St(First.Value)+"&p=2"));
+			// both pages from the saved file: hits of equal weight keep one order there
+			string pages="/?k="+K+"&st="+St(First.Value)+"&p=";
+			List<string> first=Hits(Get(pages+"1")),second=Hits(Get(pages+"2"));
+			Assert.Equal(10,first.Count);
 			Assert.NotEmpty(second);
 			foreach(string url in second)
-				Assert.DoesNotContain(url,Hits(First.Value));
+				Assert.DoesNotContain(url,first);
 		}
 
 		[Fact]
