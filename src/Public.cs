@@ -9,7 +9,6 @@ namespace dravaria {
 
 	using System.Web;
 
-
 	using dravaria.Enginer;
 
 	public class Public {

@@ -200,8 +200,6 @@ class Connection(socketserver.BaseRequestHandler):
                         self.send(results(db.execute(statement, params)))
                     except (sqlite3.Error, ValueError, struct.error) as e:
                         self.send(error(str(e)))
-                elif kind == 0x06:  # attention
-                    self.send(done(0x20))
         except ConnectionError:
             pass
         finally:
