@@ -3,6 +3,11 @@
 # stand-ins, started by start.sh on a fresh database and stopped afterwards.
 set -euo pipefail
 cd "$(dirname "$0")"
+if ! command -v chromium >/dev/null; then	# the browser of the scripts' test
+	SUDO=; [ "$(id -u)" = 0 ] || SUDO=sudo
+	$SUDO apt-get update
+	DEBIAN_FRONTEND=noninteractive $SUDO apt-get install -y chromium
+fi
 work=$(mktemp -d)
 KEYWORDS_DB="$work/keywords.db" ./start.sh > "$work/site.log" 2>&1 &
 site=$!

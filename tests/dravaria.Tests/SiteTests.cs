@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -120,6 +121,25 @@ namespace dravaria.Tests
 			Assert.Contains("var keywords_string=\"听听音乐网 - 在线音乐试听\\t流行音乐排行榜 - 听听音乐网\\t",script);
 			Assert.Contains("window.top.SetKeyword(keywords);",script);
 			Assert.Equal("",Get("/setKeyword.aspx?k="));
+		}
+
+		[Fact]
+		public void TheScriptsShowTheRelatedKeywordsAsLinksInABrowser()
+		{
+			Assert.NotEqual("",St(First.Value));	// a saved keyword answers at once
+			string profile=Path.Combine(Path.GetTempPath(),Guid.NewGuid().ToString());
+			ProcessStartInfo start=new ProcessStartInfo("chromium","--headless --no-sandbox --disable-gpu --disable-quic --no-first-run "
+				+"--disable-background-networking --disable-component-update --disable-sync --user-data-dir="+profile
+				+" --virtual-time-budget=10000 --dump-dom http://127.0.0.1:8080/?k="+K)
+				{ UseShellExecute=false, RedirectStandardOutput=true, StandardOutputEncoding=Encoding.UTF8 };
+			string dom;
+			using(Process chromium=Process.Start(start))
+			{
+				dom=chromium.StandardOutput.ReadToEnd();
+				chromium.WaitForExit();
+			}
+			Assert.Contains("<div id=\"related\" class=\"KeywordView\">相关搜索：",dom);
+			Assert.Contains("onclick=\"return SearchKeyword(this);\">听听音乐网 - 在线音乐试听</a>",dom);
 		}
 	}
 }
