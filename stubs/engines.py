@@ -96,7 +96,7 @@ def yahoo(query):
 
 def sogou(query):
     keyword = query.get("query", [""])[0]
-    found = [p for p in pages if keyword.lower() in (p["title"] + p["intro"]).lower()]
+    found = hits("", keyword)  # every page, whichever engines index it
     related = "\\t".join(p["title"] for p in found[:10])
     return (head("搜狗搜索_" + keyword) + '<script>var keywords_string="%s";</script>\n'
             "</body></html>" % related)

@@ -11,6 +11,7 @@ The database file is made from db/DRAVARIA_KEYWORDS.sql when it is absent.
 """
 import argparse
 import os
+import re
 import socketserver
 import sqlite3
 import struct
@@ -24,15 +25,7 @@ PACKET = 4096
 def create_database(path):
     os.makedirs(os.path.dirname(os.path.abspath(path)), exist_ok=True)
     with open(SCHEMA, encoding="utf-8") as f:
-        text = f.read()
-    statements, current = [], []
-    for line in text.splitlines():
-        if line.strip().upper() == "GO":
-            statements.append("\n".join(current))
-            current = []
-        else:
-            current.append(line)
-    statements.append("\n".join(current))
+        statements = re.split(r"(?im)^\s*GO\s*$", f.read())
     db = sqlite3.connect(path)
     for statement in statements:
         if statement.strip():
