@@ -72,6 +72,10 @@ namespace dravaria.Tests
 			Assert.Contains("javascript:ViewSameReco('SITEM",page);
 			Assert.Contains("&st="+St(page)+"&p=2\">2</a>",page);
 			Assert.Contains("未检索到任何信息",Get("/?k=zzqx"));
+			// the keyword is shown as text, wherever the page repeats it
+			string quoted=Get("/?k="+HttpUtility.UrlEncode("1<2 \"x\"",GB2312));
+			foreach(string shown in new[] { "<title>1&lt;2 &quot;x&quot;__", "value=\"1&lt;2 &quot;x&quot;\" name=\"k\"", "<font color=red>1&lt;2 &quot;x&quot;</font>" })
+				Assert.Contains(shown,quoted);
 		}
 
 		[Fact]
@@ -112,6 +116,9 @@ namespace dravaria.Tests
 			DateTime written=File.GetLastWriteTimeUtc(Saved(st));
 			Assert.Equal(st,St(Get("/?k="+K+"&ag=1&st="+st)));
 			Assert.True(File.GetLastWriteTimeUtc(Saved(st))>written);
+			// an st of the right length is handed on in the page links as a query value
+			string odd=HttpUtility.UrlEncode("12345678-1234-1234-1234-123456789\" x");
+			Assert.Contains("&st="+odd+"&p=2\">2</a>",Get("/?k=linux&ag=1&st="+odd));
 		}
 
 		[Fact]
