@@ -65,9 +65,7 @@ namespace dravaria.CatchPat
 
 		public static int Size(string html)
 		{
-			// Matches only sizes built from digits 1-9, so a size like "10K" does not match and
-			// Size returns 0.
-			string pat="[1-9]+K ";
+			string pat="[0-9]+K ";
 			string start="-";
 			string end="-";
 			return int.Parse(CatchFactory.CatchNumberByPat(html,pat,start,end).ToString());
@@ -93,13 +91,18 @@ namespace dravaria.CatchPat
 				int resNum=ResultTotal(html);
 				if(resNum>-1)
 					tem=CatchContent(html,resNum);
-				// Stops at the first null slot; CatchContentToPre fills the array from its end, so
-				// a rejected or missing block leaves nulls at the front and ends the loop early.
-				for(int tn=0;tem!=null&&tn<tem.Length&&tem[tn]!=null;tn++)
+				// Skips the null slots; CatchContentToPre fills the array from its end, so a
+				// rejected or missing block leaves a null at the front or in between.
+				for(int tn=0,skipped=0;tem!=null&&tn<tem.Length;tn++)
 				{
+					if(tem[tn]==null)
+					{
+						skipped++;
+						continue;
+					}
 					
 					string[] Title=Baidu.Title(tem[tn].ToString());
-					string Intro=Baidu.Intro(tem[tn].ToString());
+					string Intro=Baidu.Intro(tem[tn].ToString())??"";
 					// Breaks table and div tags in the snippet so it cannot alter the layout of
 					// the page it is shown in.
 					Intro=Intro.Replace("<table","<_table");
@@ -115,12 +118,12 @@ namespace dravaria.CatchPat
 					
 					// A link on baidu.com is a redirect, so the address is taken from the green
 					// displayed text instead.
-					if(Title[0].IndexOf("baidu.com")>0)
+					if(Title!=null&&Title[0].IndexOf("baidu.com")>0)
 						Title[0]=CatchFactory.CatchContentAlow(tem[tn].ToString(),"<font color=#008000>"," ");
 
 					string Update=UpdateTime(tem[tn].ToString());
 
-					if((Title[1]!=null)&&(Title[0]!=null)&&(Title[0].ToString()!=""))
+					if((Title!=null)&&(Title[1]!=null)&&(Title[0]!=null)&&(Title[0].ToString()!=""))
 					{
 						// Baidu's displayed address has no scheme, so one is added to make the
 						// link usable.
@@ -132,9 +135,9 @@ namespace dravaria.CatchPat
 						dr["intro"]=Intro;
 						dr["size"]=Size;
 						dr["update"]=Update;
-						// orderNum is the 1-based position in the cut array, not a count of rows
+						// orderNum is the 1-based position among the cut blocks, not a count of rows
 						// added.
-						dr["orderNum"]=Convert.ToString(tn+1);
+						dr["orderNum"]=Convert.ToString(tn+1-skipped);
 						dt.Rows.Add(dr);
 					}
 				}

@@ -192,7 +192,7 @@ namespace dravaria.CatchPat
 			string[] tem=null;
 			if((html!=null)&&(pat!=null))
 			{
-				string temS=Regex.Match(html.ToLower(),pat).ToString();
+				string temS=Regex.Match(html,pat,RegexOptions.IgnoreCase).ToString();
 				tem=ParseHref(temS);
 			}
 			return tem;
@@ -205,9 +205,9 @@ namespace dravaria.CatchPat
 			if(html!=null)
 			{
 				tem=new string[2];
-				// Slot 0 holds the first http address found and slot 1 the text after the first
-				// '>'; both are taken from lower-cased input, so titles come back lower-case.
-				tem[0]=Regex.Match(html.ToLower(),@"http://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?").ToString();
+				// Slot 0 holds the first http address found, as written, and slot 1 the text after
+				// the first '>', taken from lower-cased input, so titles come back lower-case.
+				tem[0]=Regex.Match(html,@"http://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?",RegexOptions.IgnoreCase).ToString();
 				tem[1]=Regex.Match(html.ToLower(),">[\\s\\S]*").ToString();
 				if(tem[1]!=null&&tem[1].ToString().Length>0)
 				{

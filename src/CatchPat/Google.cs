@@ -62,7 +62,7 @@ namespace dravaria.CatchPat
 		public static int Size(string html)
 		{
 			// Sizes of one or two digits only; larger ones give 0.
-			string pat="[0-9]{1,2}k -",
+			string pat="\\b[0-9]{1,2}k -",
 				start="-",
 				end="-";
 			return int.Parse(CatchFactory.CatchNumberByPat(html,pat,start,end).ToString());
@@ -90,9 +90,9 @@ namespace dravaria.CatchPat
 				{
 					
 					string[] Title=Google.Title(tem[tn].ToString());
-					string Intro=Google.Intro(tem[tn].ToString());
+					// Intro is empty when neither marker is found.
+					string Intro=Google.Intro(tem[tn].ToString())??"";
 
-					// Intro may be null when neither marker is found, and then Replace throws.
 					Intro=Intro.Replace("<table","<_table");
 					Intro=Intro.Replace("<tr","<_tr");
 					Intro=Intro.Replace("<td","<_td");

@@ -32,14 +32,14 @@ namespace dravaria.CatchPat
 
 
 			// CatchNumberAlow already removes commas; -1 is returned when the count is missing.
-			return int.Parse(CatchFactory.CatchNumberAlow(html,start,end).ToString().Replace(",",""));
+			return (int)Math.Min(CatchFactory.CatchNumberAlow(html,start,end),int.MaxValue);
 		}
 	
 		public static decimal ResultsNum(string html)
 		{	
 			string start="返回约 <strong>",
 				end="</strong>";
-			return (decimal)int.Parse(CatchFactory.CatchNumberAlow(html,start,end).ToString().Replace(",",""));
+			return CatchFactory.CatchNumberAlow(html,start,end);
 		}
 
 		public static string[] Title(string html)
@@ -60,7 +60,7 @@ namespace dravaria.CatchPat
 
 		public static int Size(string html)
 		{
-			string pat=" - [1-9]+K - ",
+			string pat=" - [0-9]+K - ",
 					start="- ",
 					end="K -";
 			return int.Parse(CatchFactory.CatchNumberByPat(html,pat,start,end).ToString());
@@ -87,10 +87,16 @@ namespace dravaria.CatchPat
 				int resNum=ResultTotal(html);
 				if(resNum>-1)
 					tem=CatchContent(html,resNum);
-				for(int tn=0;tem!=null&&tn<tem.Length&&tem[tn]!=null;tn++)
+				// Skips the null slots that CatchContentToPre leaves for blocks it did not find
+				for(int tn=0,skipped=0;tem!=null&&tn<tem.Length;tn++)
 				{
+					if(tem[tn]==null)
+					{
+						skipped++;
+						continue;
+					}
 					string[] Title=Yahoo.Title(tem[tn].ToString());
-					string Intro=Yahoo.Intro(tem[tn].ToString());
+					string Intro=Yahoo.Intro(tem[tn].ToString())??"";
 					Intro=Intro.Replace("<table","<_table");
 					Intro=Intro.Replace("<tr","<_tr");
 					Intro=Intro.Replace("<td","<_td");
@@ -113,7 +119,7 @@ namespace dravaria.CatchPat
 					dr["intro"]=Intro;
 					dr["size"]=Size;
 					dr["update"]=Update;
-					dr["orderNum"]=Convert.ToString(tn+1);
+					dr["orderNum"]=Convert.ToString(tn+1-skipped);
 					dt.Rows.Add(dr);
 				}
 			}

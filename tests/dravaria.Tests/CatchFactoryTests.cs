@@ -37,10 +37,10 @@ namespace dravaria.Tests
 		}
 
 		[Fact]
-		public void ParseHrefTakesTheAddressAndTheHighlightedLowerCaseTitle()
+		public void ParseHrefTakesTheAddressAsWrittenAndTheHighlightedLowerCaseTitle()
 		{
-			Assert.Equal(new[] { "http://a.com/x?y=1", "ti<font color=cc0033>kw</font>" },
-				CatchFactory.ParseHref("href=\"http://A.com/x?y=1\" class=l>Ti<b>KW</b>"));
+			Assert.Equal(new[] { "http://A.com/X?y=1", "ti<font color=cc0033>kw</font>" },
+				CatchFactory.ParseHref("href=\"http://A.com/X?y=1\" class=l>Ti<b>KW</b>"));
 		}
 
 		[Fact]

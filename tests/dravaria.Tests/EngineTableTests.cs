@@ -25,17 +25,22 @@ namespace dravaria.Tests
 		}
 
 		[Fact]
-		public void BaiduRowsTakeTheGreenAddressForBaiduLinks()
+		public void BaiduRowsTakeTheGreenAddressForBaiduLinksAndSkipHitsWithoutLink()
 		{
-			string html="<table width=100%><tr><td>百度一下，找到相关网页约2篇，</td></tr></table><br>"
+			string html="<table width=100%><tr><td>百度一下，找到相关网页约4篇，</td></tr></table><br>"
 				+"<table border=0><tr><td class=f><a href=\"http://www.baidu.com/link?u=1\" target=\"_blank\">T1</a><br><font size=-1>in<table>tro<br><font color=#008000>www.c.com/y 3K 2006-1-5  </font></font></td></tr></table><br>"
-				+"<table border=0><tr><td class=f><a href=\"http://d.com/\" target=\"_blank\">T2</a><br><font size=-1>i2<br><font color=#008000>d.com/ 45K x  </font></font></td></tr></table><br>";
+				+"<table border=0><tr><td class=f><a href=\"http://d.com/\" target=\"_blank\">T2</a><br><font size=-1>i2<br><font color=#008000>d.com/ 45K x  </font></font></td></tr></table><br>"
+				+"<table border=0><tr><td class=f><a href=\"http://e.com/\" target=\"_blank\">T3</a><br><font color=#008000>e.com/ 6K 2006-1-6  </font></td></tr></table><br>"
+				+"<table border=0><tr><td class=f>T4<br><font size=-1>i4<br><font color=#008000>f.com/ 2K 2006-1-7  </font></font></td></tr></table><br>";
 			DataTable dt=CatchPat.Baidu.ResultTable(html);
-			Assert.Equal(2,dt.Rows.Count);
+			Assert.Equal(3,dt.Rows.Count);
 			AssertRow(dt.Rows[0],"t1","http://www.c.com/y","in<_table>tro",3,"2006-1-5","1");
 			AssertRow(dt.Rows[1],"t2","http://d.com/","i2",45,DateTime.Now.Date.ToString(),"2");
-			// a count above the hits on the page leaves the first slot empty: nothing is shown
-			Assert.Equal(0,CatchPat.Baidu.ResultTable(html.Replace("约2篇","约3篇")).Rows.Count);
+			AssertRow(dt.Rows[2],"t3","http://e.com/","",6,"2006-1-6","3");
+			// the engine's total is above the hits on the page: they are all shown, ranked from 1
+			dt=CatchPat.Baidu.ResultTable(html.Replace("约4篇","约1,230篇"));
+			Assert.Equal(3,dt.Rows.Count);
+			Assert.Equal("1",dt.Rows[0]["orderNum"]);
 		}
 
 		static string YahooPage(int hits)
@@ -47,13 +52,15 @@ namespace dravaria.Tests
 		}
 
 		[Fact]
-		public void YahooCutsTheLastTenHitsOrNothing()
+		public void YahooCutsTheLastTenHits()
 		{
 			DataTable dt=CatchPat.Yahoo.ResultTable(YahooPage(11));
 			Assert.Equal(10,dt.Rows.Count);
 			AssertRow(dt.Rows[0],"y2</a><table","http://y.com/2","i<_div>2",5,"2006-1-2","1");
 			Assert.Equal(1234m,CatchPat.Yahoo.ResultsNum(YahooPage(1)));
-			Assert.Equal(0,CatchPat.Yahoo.ResultTable(YahooPage(9)).Rows.Count);
+			dt=CatchPat.Yahoo.ResultTable(YahooPage(9));
+			Assert.Equal(9,dt.Rows.Count);
+			Assert.Equal("1",dt.Rows[0]["orderNum"]);
 		}
 	}
 }
