@@ -73,9 +73,9 @@ namespace dravaria {
 				if(nId[0]==0xEF && nId[1]==0xBB && nId[2]==0xBF) {
 					Ed=Encoding.UTF8;
 				}
+				// 倒回头
+				st.Seek(0,SeekOrigin.Begin);
 			}
-			// 倒回头
-			st.Seek(0,SeekOrigin.Begin);
 			return Ed;
 		}
 

@@ -21,9 +21,10 @@ namespace dravaria.Enginer
 			httpWebRequest.Accept = "image/gif, image/x-xbitmap, image/jpeg, image/pjpeg, application/x-shockwave-flash, application/vnd.ms-excel, application/vnd.ms-powerpoint, application/msword, */*";
 			httpWebRequest.UserAgent = "Mozilla/4.0+(compatible;+MSIE+6.0;+Windows+NT+5.2;+SV1;+.NET+CLR+1.1.4322;+Alexa+Toolbar)";
 			httpWebRequest.Timeout=5000;// 指定超时时间为五秒钟
+			HttpWebResponse httpWebResponse = null;
 			try 
 			{
-				HttpWebResponse httpWebResponse = (HttpWebResponse)
+				httpWebResponse = (HttpWebResponse)
 					httpWebRequest.GetResponse();
 				System.IO.Stream answerStream=httpWebResponse.GetResponseStream();
 				// The body is always decoded as GB2312, whatever charset the response declares.
@@ -36,6 +37,9 @@ namespace dravaria.Enginer
 			} 
 			catch
 			{
+				// Closing the response closes its stream too.
+				if(httpWebResponse!=null)
+					httpWebResponse.Close();
 				return "error";
 			}
 				

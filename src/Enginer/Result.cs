@@ -93,10 +93,10 @@ namespace dravaria.Enginer
             {
                 #region 构造线程池
                 // Slot numbers are fixed by engine, not by URL position: Google writes tables[0],
-                // Yahoo tables[1], Baidu tables[2]. The array therefore needs at least three
-                // entries whenever the Baidu URL is passed. rnTable, created just above, must
-                // exist before any thread starts, because each fetcher adds its count row to it.
-                this.tables = new DataTable[searchUrls.Length];
+                // Yahoo tables[1], Baidu tables[2]. The array therefore has the three slots
+                // whatever URLs are passed. rnTable, created just above, must exist before any
+                // thread starts, because each fetcher adds its count row to it.
+                this.tables = new DataTable[3];
 
                 //Url循环
                 for (int i = 0; i < searchUrls.Length; i++)
@@ -184,21 +184,24 @@ namespace dravaria.Enginer
                 #region 取各搜索结果记数中的最大值作为该关键字的大致数量
 
                 decimal sam = 0;
-                // rnTable must hold at least one row here. Rows are added only by fetch threads
-                // that reached their count step. Only the maximum is kept as the estimate: counts
-                // 1200, 5000 and 800 give tn = 5000.
-                decimal minT = decimal.Parse(rnTable.Rows[0]["tCount"].ToString());
-                decimal maxT = decimal.Parse(rnTable.Rows[0]["tCount"].ToString());
-                for (int z = 0; z < rnTable.Rows.Count; z++)
+                // Rows are added only by fetch threads that reached their count step, under this
+                // lock, so rnTable may still be empty here and the estimate then stays 0. Only the
+                // maximum is kept as the estimate: counts 1200, 5000 and 800 give tn = 5000.
+                lock (this)
                 {
-                    decimal a = decimal.Parse(rnTable.Rows[z]["tCount"].ToString());
-                    sam += a;
-                    if (a < minT)
-                        minT = a;
-                    if (a > maxT)
-                        maxT = a;
+                    decimal minT = rnTable.Rows.Count > 0 ? decimal.Parse(rnTable.Rows[0]["tCount"].ToString()) : 0;
+                    decimal maxT = rnTable.Rows.Count > 0 ? decimal.Parse(rnTable.Rows[0]["tCount"].ToString()) : 0;
+                    for (int z = 0; z < rnTable.Rows.Count; z++)
+                    {
+                        decimal a = decimal.Parse(rnTable.Rows[z]["tCount"].ToString());
+                        sam += a;
+                        if (a < minT)
+                            minT = a;
+                        if (a > maxT)
+                            maxT = a;
+                    }
+                    tnum = maxT;
                 }
-                tnum = maxT;
                 #endregion
 
                 // searcher needs at least four entries. Slots 2 and 3 receive the estimated total
@@ -232,7 +235,8 @@ namespace dravaria.Enginer
             res.sv = returnResults;
             res.sv.Sort = "orderNum desc";
 
-            res.rn = rnTable.DefaultView;
+            // A copy: a fetch thread that finishes late still adds its row to rnTable.
+            lock (this) res.rn = rnTable.Copy().DefaultView;
             // Holds one row per engine that finished, ordered by reported count. The ReSame row
             // lives only in r[2], not here.
             res.rn.Sort = "tCount desc";
@@ -631,9 +635,6 @@ namespace dravaria.Enginer
         #region public DataRow AddResultToTempTable(DataRow resultRow, DataRow tempRow, String searchName)
         public DataRow AddResultToTempTable(DataRow resultRow, DataRow tempRow, String searchName, int maxOrderNum)
         {
-            if (resultRow["title"].ToString().IndexOf("<font color=CC0033>示例</font><font color=CC0033>人名</font>课堂") > -1)
-                throw new Exception("maxOrderNum:" + maxOrderNum.ToString() + "，" + resultRow["orderNum"].ToString());
-
             tempRow["title"] = resultRow["title"];
 
             tempRow["url"] = resultRow["url"];
@@ -666,10 +667,15 @@ namespace dravaria.Enginer
             if (body != null)
                 tables[0] = CatchPat.Google.ResultTable(body);
 
-            DataRow rnRow = rnTable.NewRow();
-            rnRow["tCount"] = CatchPat.Google.ResultsNum(body);
-            rnRow["search"] = "Google";
-            rnTable.Rows.Add(rnRow);
+            // rnTable is shared with the other fetch threads and GetResult, so it is changed
+            // under this lock.
+            lock (this)
+            {
+                DataRow rnRow = rnTable.NewRow();
+                rnRow["tCount"] = CatchPat.Google.ResultsNum(body);
+                rnRow["search"] = "Google";
+                rnTable.Rows.Add(rnRow);
+            }
 
             Thread.CurrentThread.Abort();
         }
@@ -686,12 +692,15 @@ namespace dravaria.Enginer
             // Writes slot 2. The count row is added even when body is null.
             Catcher c = new Catcher();
             String body = c.CatchBody(this.uBaidu);
-            DataRow rnRow = rnTable.NewRow();
-            if (body != null)
-                tables[2] = CatchPat.Baidu.ResultTable(body);
-            rnRow["tCount"] = CatchPat.Baidu.ResultsNum(body);
-            rnRow["search"] = "Baidu";
-            rnTable.Rows.Add(rnRow);
+            lock (this)
+            {
+                DataRow rnRow = rnTable.NewRow();
+                if (body != null)
+                    tables[2] = CatchPat.Baidu.ResultTable(body);
+                rnRow["tCount"] = CatchPat.Baidu.ResultsNum(body);
+                rnRow["search"] = "Baidu";
+                rnTable.Rows.Add(rnRow);
+            }
 
             Thread.CurrentThread.Abort();
         }
@@ -714,11 +723,14 @@ namespace dravaria.Enginer
             String html = body + hYahoo;
             if (html != null)
                 tables[1] = CatchPat.Yahoo.ResultTable(html);
-            DataRow rnRow = rnTable.NewRow();
-            rnRow["tCount"] = CatchPat.Yahoo.ResultsNum(html);
+            lock (this)
+            {
+                DataRow rnRow = rnTable.NewRow();
+                rnRow["tCount"] = CatchPat.Yahoo.ResultsNum(html);
 
-            rnRow["search"] = "Yahoo";
-            rnTable.Rows.Add(rnRow);
+                rnRow["search"] = "Yahoo";
+                rnTable.Rows.Add(rnRow);
+            }
 
             Thread.CurrentThread.Abort();
         }
@@ -987,9 +999,11 @@ namespace dravaria.Enginer
 
                         ds.Tables.Add(et);
 
-                        // Colons are not allowed in Windows file names, so they are replaced in
+                        // Colons and slashes are not allowed in file names, so they are replaced in
                         // the time stamp.
-                        string errorpath = "Err " + DateTime.Now.ToString().Replace(":", "_");
+                        string errorpath = "Err " + DateTime.Now.ToString().Replace(":", "_").Replace("/", "_");
+                        if (sw != null)
+                            sw.Close();
                         sw = new StreamWriter(Public.resultFolter + errorpath + ".xml");
                         ds.WriteXml(sw);
                         sw.Close();

@@ -41,6 +41,10 @@ namespace dravaria.Tests
 			Assert.Equal(new[] { "http://a.com/1", "http://c.com/1", "http://b.com/1" },Urls(r[0]));
 			Assert.Equal(new[] { "http://a.com/2" },Urls(r[1]));
 			Assert.Equal(0m,r[2].Rows[0]["tCount"]);
+			// any title is merged like another
+			DataTable engine=Engine("Yahoo","http://d.com/1");
+			engine.Rows[0]["title"]="<font color=CC0033>示例</font><font color=CC0033>人名</font>课堂";
+			Assert.Equal(1,Merge(engine)[0].Rows.Count);
 		}
 
 		[Fact]
