@@ -67,7 +67,7 @@ namespace dravaria.Tests
 			Assert.Contains("Baidu(",engines);
 			// no engine is asked, so none has counted its hits when the wait ends
 			Result none=new Result().GetResult(new[] { "http://www.example.com/" },keyword,new[] { "127.0.0.1", "log", null, null },st,false);
-			Assert.Equal(0,none.dv.Count);
+			Assert.Empty(none.dv);
 			Assert.Equal(0m,none.tn);
 		}
 	}
