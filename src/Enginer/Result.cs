@@ -210,16 +210,15 @@ namespace dravaria.Enginer
                 searcher[3] = reNum.ToString();
             }
 
-            Result res;
             if (newTable != null && newTable.Rows.Count > 0)
             {
                 // Results are written to disk only when the merged table has rows. The page number
                 // passed is always 1 here.
-                lock (res = this) { SaveResult.SaveToDisk(newTable, sameTable, rnTable, keyword, 1, searcher, st, ag); }
+                lock (this) { SaveResult.SaveToDisk(newTable, sameTable, rnTable, keyword, 1, searcher, st, ag); }
             }
             // A new Result is returned. The fetch fields (urls, tables, hYahoo) stay on this
             // instance.
-            res = new Result();
+            Result res = new Result();
             res.tn = tnum;
 
             if (newTable != null)
@@ -761,10 +760,9 @@ namespace dravaria.Enginer
         #region private void AddYahooHtml(String html)
         private void AddYahooHtml(String html)
         {
-            Result res;
             // Two threads append here, so the append is locked. The order of the 10 and 20 pages
             // depends on which fetch finishes first.
-            lock (res = this) { this.hYahoo += html; }
+            lock (this) { this.hYahoo += html; }
         }
         #endregion
 
