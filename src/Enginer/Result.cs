@@ -591,8 +591,6 @@ namespace dravaria.Enginer
                         drTempRow[odcColumn] = fr[odcColumn];
                     }
 
-                    DataRow drReSverRow = sr;
-
                     String from = fr["search"].ToString().Substring(0, fr["search"].ToString().IndexOf("("));
                     #endregion
 
@@ -600,19 +598,19 @@ namespace dravaria.Enginer
 
 
 
-                    fr["title"] = drReSverRow["title"];
-                    fr["url"] = drReSverRow["url"];
-                    fr["intro"] = drReSverRow["intro"];
-                    fr["size"] = drReSverRow["size"];
-                    fr["update"] = drReSverRow["update"];
-                    fr["search"] = drReSverRow["search"];
+                    fr["title"] = sr["title"];
+                    fr["url"] = sr["url"];
+                    fr["intro"] = sr["intro"];
+                    fr["size"] = sr["size"];
+                    fr["update"] = sr["update"];
+                    fr["search"] = sr["search"];
 
                     // When fr had several sources, the first one is kept after sr's source in fr's
                     // search.
                     if (drTempRow["search"].ToString().IndexOf(",") > -1)
                         fr["search"] = fr["search"].ToString() + "," + drTempRow["search"].ToString().Substring(0, drTempRow["search"].ToString().IndexOf(","));
 
-                    fr["orderNum"] = Int32.Parse(srOrder.ToString());
+                    fr["orderNum"] = srOrder;
 
 
                     sr["title"] = drTempRow["title"];
@@ -621,8 +619,8 @@ namespace dravaria.Enginer
                     sr["size"] = drTempRow["size"];
                     sr["update"] = drTempRow["update"];
                     sr["search"] = from + "(" + count.ToString() + ")";
-                    // The int column converts this string, so sr's weight becomes its former rank.
-                    sr["orderNum"] = Convert.ToString(count);
+                    // sr's weight becomes its former rank.
+                    sr["orderNum"] = count;
                 }
             }
 
