@@ -24,7 +24,7 @@ namespace dravaria
 		{
             // Set once at start to the SearchResult folder under the application root. SaveToDisk
             // appends file names directly, so the trailing slash is required.
-            Public.resultFolter = Server.MapPath("./SearchResult/");
+            Public.resultFolder = Server.MapPath("./SearchResult/");
 		}
  
 		protected void Session_Start(Object sender, EventArgs e)

@@ -15,7 +15,7 @@ namespace dravaria {
 		public Public() {
 		}
 		public static DataTable keywords=null;	//检索过的关键字记录
-		public static string resultFolter=null;	//抓取到的页面
+		public static string resultFolder=null;	//抓取到的页面
 
 		//加载表
 		public static DataTable Keywords() {

@@ -22,7 +22,7 @@ namespace dravaria.Enginer
 			Result res=new Result();
 			try
 			{
-				string searchFile=Public.resultFolter+st+".xml";
+				string searchFile=Public.resultFolder+st+".xml";
 				DataSet ds=new DataSet();
 				ds.ReadXml(searchFile);
 								

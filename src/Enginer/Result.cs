@@ -935,7 +935,7 @@ namespace dravaria.Enginer
                 String _st = Public.GetSt(keyword);
                 if (_st == null || ag)
                 {
-                    String path = Public.resultFolter + st + ".xml";
+                    String path = Public.resultFolder + st + ".xml";
 
                     if (File.Exists(path))
                         File.Delete(path);
@@ -1000,7 +1000,7 @@ namespace dravaria.Enginer
                         string errorpath = "Err " + DateTime.Now.ToString().Replace(":", "_").Replace("/", "_");
                         if (sw != null)
                             sw.Close();
-                        sw = new StreamWriter(Public.resultFolter + errorpath + ".xml");
+                        sw = new StreamWriter(Public.resultFolder + errorpath + ".xml");
                         ds.WriteXml(sw);
                         sw.Close();
                     }

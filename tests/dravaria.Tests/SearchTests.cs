@@ -16,7 +16,7 @@ namespace dravaria.Tests
 		{
 			string k=HttpUtility.UrlEncode(keyword,Encoding.GetEncoding("GB2312"));
 			WebRequest.DefaultWebProxy=new WebProxy("http://127.0.0.1:8118");
-			Public.resultFolter=Directory.CreateDirectory(Path.Combine(Path.GetTempPath(),st)).FullName+"/";
+			Public.resultFolder=Directory.CreateDirectory(Path.Combine(Path.GetTempPath(),st)).FullName+"/";
 			return new[] { "http://www.google.com/search?hl=zh-CN&num=70&lr=&newwindow=1&q="+k,
 				"http://www.baidu.com/s?lm=0&rn=70&si=&ie=gb2312&ct=0&cl=0&wd="+k,
 				"http://www.yahoo.com.cn/search?ei=GB2312&fr=fp-tab-web-ycn&p="+k+"&meta=vl%3Dlang_zh-CN%26vl%3Dlang_zh-TW" };
@@ -53,7 +53,7 @@ namespace dravaria.Tests
 				Assert.Equal(11m,res.rn[i]["tCount"]);
 			Assert.True(several>0);
 			Assert.Equal(several,res.reNum);
-			Assert.True(File.Exists(Public.resultFolter+st+".xml"));
+			Assert.True(File.Exists(Public.resultFolder+st+".xml"));
 		}
 
 		[Fact]

@@ -49,7 +49,7 @@ namespace dravaria.Tests
 		public void ASavedSearchIsReadBackSortedByWeight()
 		{
 			string keyword="磁盘"+Guid.NewGuid().ToString("N"),st=Guid.NewGuid().ToString().ToUpper();
-			Public.resultFolter=Directory.CreateDirectory(Path.Combine(Path.GetTempPath(),Guid.NewGuid().ToString())).FullName+"/";
+			Public.resultFolder=Directory.CreateDirectory(Path.Combine(Path.GetTempPath(),Guid.NewGuid().ToString())).FullName+"/";
 			DataTable table=ResultTable.NewResultTable(keyword),same=ResultTable.NewResultTable("SameResult"),counts=ResultTable.ResultNumTable();
 			table.Rows.Add("a","http://a.com/","i",1,"","Google(2)",3);
 			table.Rows.Add("b","http://b.com/","i",2,"","Google(1),Baidu(1)",7);
