@@ -7,7 +7,7 @@ CREATE TABLE BRISALIN_CurrentKeywords (
 	hits int NOT NULL DEFAULT 0
 )
 GO
--- The keyword list is read under this name (Public.LoadKeywordsFormSQL).
+-- The keyword list is read under this name (Public.LoadKeywordsFromSQL).
 CREATE VIEW EJERY_CurrentKeywords AS
 	SELECT keyword, st, searchTime FROM BRISALIN_CurrentKeywords
 GO

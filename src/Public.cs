@@ -20,7 +20,7 @@ namespace dravaria {
 		//加载表
 		public static DataTable Keywords() {
 			if(keywords==null) {
-				keywords=LoadKeywordsFormSQL();
+				keywords=LoadKeywordsFromSQL();
 			}
 			return keywords;
 		}
@@ -115,17 +115,17 @@ namespace dravaria {
 		}
 
 		//获得SQL控库的点击记录
-		private static DataTable LoadKeywordsFormSQL() {
+		private static DataTable LoadKeywordsFromSQL() {
 			DataTable SQLKeyword=null;
-			SqlConnection connStr=KeywordSqlConnStr();
+			SqlConnection conn=KeywordSqlConnStr();
 
 
-			if(connStr!=null) {
+			if(conn!=null) {
 				//打开关联
-				connStr.Open();
+				conn.Open();
 				try {
 					string strSQL="select keyword,st,searchTime from EJERY_CurrentKeywords";
-					SqlDataAdapter da=new SqlDataAdapter(strSQL,connStr);
+					SqlDataAdapter da=new SqlDataAdapter(strSQL,conn);
 					DataSet ds=new DataSet();	//填充
 					da.Fill(ds,"keywords");
 					SQLKeyword=ds.Tables[0].Copy();
@@ -133,7 +133,7 @@ namespace dravaria {
 				catch {
 				}
 				finally {
-					connStr.Close();
+					conn.Close();
 				}
 			}
 			return SQLKeyword;
