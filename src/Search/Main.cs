@@ -194,12 +194,12 @@ namespace dravaria.Search {
 
 						//相似内容
 						if(sameItemStr!=null && numAbout>0) {
-							string diaplayStr="none";
+							string displayStr="none";
 							if(i==0) {
-								diaplayStr="block";
+								displayStr="block";
 							}
 							OutString+="<div>"+"[<a href=\"javascript:ViewSameReco('SITEM"+i+"');\" class=\"SameRecoLink\">显示相似内容 "+numAbout.ToString()+" 项</a>]"+"</div>\n";
-							OutString+="<div class=\"SDI\" id=\"SITEM"+i+"\" style=\"display:"+diaplayStr+"\">\n\n";
+							OutString+="<div class=\"SDI\" id=\"SITEM"+i+"\" style=\"display:"+displayStr+"\">\n\n";
 							OutString+=sameItemStr;
 							OutString+="</div>\n\n";
 						}
