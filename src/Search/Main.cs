@@ -78,7 +78,7 @@ namespace dravaria.Search {
 				md5s=System.Guid.NewGuid().ToString().ToUpper();
 			}
 			
-			int psize=10;			//设置每一页中显示的结果数
+			int psize=(int)ResultNums.Ten;			//设置每一页中显示的结果数
 			string[] log=new string[4];
 			log[0]=Request.UserHostAddress.ToString();
 			log[1]=System.DateTime.Now.ToString()+"/"+Request.ServerVariables["HTTP_USER_AGENT"]+"/"+Request.RawUrl;
